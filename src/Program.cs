@@ -27,10 +27,10 @@ namespace Calvirix.Hipaa.App.Hipaa2ExcelBatchSub
             BatchSettings.OutputExcelFile = args.Length < 3 || args[2] != "csv";
             BatchSettings.ProcessedFolder = Path.Combine(args[0], "Processed");
             BatchSettings.FailedFolder = Path.Combine(args[0], "Failed");
-            Directory.CreateDirectory(args[1]);
+            Directory.CreateDirectory(BatchSettings.OutputFolder);
 
             int failed = 0;
-            foreach (string file in Directory.GetFiles(args[0]).OrderBy(f => f))
+            foreach (string file in Directory.GetFiles(BatchSettings.InputFolder).OrderBy(f => f))
             {
                 string error = ConvertFile.Do1File(file);
                 Console.WriteLine(Path.GetFileName(file) + ": " + (string.IsNullOrEmpty(error) ? "OK" : error));
@@ -72,7 +72,7 @@ namespace Calvirix.Hipaa.App.Hipaa2ExcelBatchSub
     {
         public static string InputFolder, OutputFolder, ProcessedFolder, FailedFolder;
 
-        public static bool OutputExcelFile = true;
+        public static bool OutputExcelFile;
     }
 
     static class DiskIO
