@@ -29,7 +29,7 @@ namespace Calvirix.Hipaa.App.DxExcel
                 foreach (HipaaWorkSheet sheet in book.WorkSheets)
                 {
                     token.ThrowIfCancellationRequested();
-                    IXLWorksheet ws = workbook.Worksheets.Add(sheet.Name);
+                    IXLWorksheet ws = parameters.OutputExcelFile ? workbook.Worksheets.Add(sheet.Name) : null;
                     int r = 0;
                     foreach (HipaaTable table in sheet.Tables)
                         foreach (IList<object> row in table.Rows.Select(x => x.Cells)
@@ -38,9 +38,10 @@ namespace Calvirix.Hipaa.App.DxExcel
                             r++;
                             // Text, so IDs keep their leading zeros.
                             var texts = row.Select(c => System.Convert.ToString(c, CultureInfo.InvariantCulture)).ToList();
-                            for (int c = 0; c < texts.Count; c++)
+                            for (int c = 0; ws != null && c < texts.Count; c++)
                                 ws.Cell(r, c + 1).Value = texts[c];
-                            csv.WriteLine(string.Join(",", texts.Select(Quote)));
+                            if (ws == null)
+                                csv.WriteLine(string.Join(",", texts.Select(Quote)));
                         }
                 }
 
