@@ -38,10 +38,11 @@ namespace Calvirix.Hipaa.App.DxExcel
                             r++;
                             // Text, so IDs keep their leading zeros.
                             var texts = row.Select(c => System.Convert.ToString(c, CultureInfo.InvariantCulture)).ToList();
-                            for (int c = 0; ws != null && c < texts.Count; c++)
-                                ws.Cell(r, c + 1).Value = texts[c];
                             if (ws == null)
                                 csv.WriteLine(string.Join(",", texts.Select(Quote)));
+                            else
+                                for (int c = 0; c < texts.Count; c++)
+                                    ws.Cell(r, c + 1).Value = texts[c];
                         }
                 }
 
