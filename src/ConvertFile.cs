@@ -14,7 +14,7 @@ namespace Calvirix.Hipaa.App.Hipaa2ExcelBatchSub
             var parameter = Program.SetParameters();
             var dlg = new DxExcelFileAsync(null, default(CancellationToken));
 
-            dlg.WriteAsync(book, outfile, parameter);
+            dlg.WriteAsync(book, outfile, parameter).GetAwaiter().GetResult();
         }
 
         /// <summary>
@@ -71,9 +71,9 @@ namespace Calvirix.Hipaa.App.Hipaa2ExcelBatchSub
                 // The input always leaves the input folder. It goes to the processed folder only
                 // when no error was recorded.
                 if (string.IsNullOrEmpty(error))
-                    MoveInputFilesAfterProcessing(infile, BatchSettings.ProcessedFolder);
+                    error = MoveInputFilesAfterProcessing(infile, BatchSettings.ProcessedFolder);
                 else
-                    MoveInputFilesAfterProcessing(infile, BatchSettings.FailedFolder);
+                    error += MoveInputFilesAfterProcessing(infile, BatchSettings.FailedFolder);
             }
 
             return error;
@@ -84,15 +84,15 @@ namespace Calvirix.Hipaa.App.Hipaa2ExcelBatchSub
         /// </summary>
         /// <param name="infile">file to move</param>
         /// <param name="folder">folder where the file is moved</param>
-        static void MoveInputFilesAfterProcessing(string infile, string folder)
+        static string MoveInputFilesAfterProcessing(string infile, string folder)
         {
-            // A failed move is ignored and not reported in the returned error.
             try
             {
                 string name = Path.GetFileName(infile);
                 DiskIO.MoveFile(infile, Path.Combine(folder, name));
             }
-            catch { }
+            catch (Exception ex) { return "Error while moving files:" + ex.Message; }
+            return null;
         }
 
         static string outputFileName(string infile)

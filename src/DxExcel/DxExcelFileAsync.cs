@@ -3,6 +3,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using Calvirix.Hipaa.App.Def;
 using ClosedXML.Excel;
 
@@ -18,10 +19,10 @@ namespace Calvirix.Hipaa.App.DxExcel
         }
 
         /// <summary>
-        /// Writes .xlsx, a sheet per worksheet, or one .csv file, before it returns. A table is its
+        /// Writes .xlsx, a sheet per worksheet, or one .csv file. A table is its
         /// title row, header row and rows; the tables of a sheet stand one under another.
         /// </summary>
-        public void WriteAsync(HipaaBook book, string file, HipaaParameters parameters)
+        public async Task WriteAsync(HipaaBook book, string file, HipaaParameters parameters)
         {
             using (var workbook = new XLWorkbook())
             using (var csv = new StringWriter())
@@ -50,7 +51,7 @@ namespace Calvirix.Hipaa.App.DxExcel
                     using (var stream = File.Create(file))
                         workbook.SaveAs(stream);
                 else
-                    File.WriteAllText(file, csv.ToString());
+                    await File.WriteAllTextAsync(file, csv.ToString(), token);
             }
         }
 
