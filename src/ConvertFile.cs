@@ -29,7 +29,7 @@ namespace Calvirix.Hipaa.App.Hipaa2ExcelBatchSub
             try
             {
                 var edi = HipaaExport.Convert.ToEDI(infile, false);
-                var vdoc = HipaaExport.Convert.ToHipaaBook(edi, Program.SetParameters());
+                var book = HipaaExport.Convert.ToHipaaBook(edi, Program.SetParameters());
 
                 // Output is written under a random name and only gets its final name once writing
                 // completes.
@@ -37,7 +37,7 @@ namespace Calvirix.Hipaa.App.Hipaa2ExcelBatchSub
                 var tempFile = Path.Combine(BatchSettings.OutputFolder, tag);
                 try
                 {
-                    CreateExcel(vdoc, tempFile);
+                    CreateExcel(book, tempFile);
                     try
                     {
                         string name = Path.GetFileName(infile);
