@@ -12,9 +12,9 @@ namespace Calvirix.Hipaa.App.Hipaa2ExcelBatchSub
         internal static void CreateExcel(HipaaBook book, string outfile)
         {
             var parameter = Program.SetParameters();
-            var dlg = new DxExcelFileAsync(null, default(CancellationToken));
+            var writer = new DxExcelFileAsync(null, default(CancellationToken));
 
-            dlg.WriteAsync(book, outfile, parameter).GetAwaiter().GetResult();
+            writer.WriteAsync(book, outfile, parameter).GetAwaiter().GetResult();
         }
 
         /// <summary>
